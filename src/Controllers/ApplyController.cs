@@ -13,6 +13,7 @@ namespace IxvoLio.Abp.LowCode.Controllers
     /// Thin HTTP facade: it implements the same app-service interface it wraps, so every action
     /// must keep the interface signature and only forward the call.
     /// </summary>
+    [Route("api/lowCode/apply")]
     public class ApplyController : LowCodeController, IApplyAppService
     {
         /// <summary>

@@ -11,6 +11,7 @@ namespace IxvoLio.Abp.LowCode.Controllers
     /// Same forwarding pattern as the other controllers; keep signatures identical to
     /// IApplyFieldAppService.
     /// </summary>
+    [Route("api/lowCode/applyfield")]
     public class ApplyFieldController : LowCodeController, IApplyFieldAppService
     {
         private readonly IApplyFieldAppService _applyFieldAppService;

@@ -10,6 +10,7 @@ namespace IxvoLio.Abp.LowCode.Controllers
     /// Forwards field-group operations unchanged to IApplyFieldGroupAppService; the controller adds
     /// no validation of its own.
     /// </summary>
+    [Route("api/lowCode/applyfieldgroup")]
     public class ApplyFieldGroupController : LowCodeController, IApplyFieldGroupAppService
     {
         private readonly IApplyFieldGroupAppService _applyFieldGroupAppService;

@@ -11,6 +11,7 @@ namespace IxvoLio.Abp.LowCode.Controllers
     /// Table endpoints forward to IApplyTableAppService, including the structured-data and
     /// required-field checks.
     /// </summary>
+    [Route("api/lowCode/applytable")]
     public class ApplyTableController : LowCodeController, IApplyTableAppService
     {
         private readonly IApplyTableAppService _applyTableAppService;

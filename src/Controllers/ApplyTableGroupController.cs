@@ -11,6 +11,7 @@ namespace IxvoLio.Abp.LowCode.Controllers;
 /// injected service and adds no logic of its own; a new interface member must be added here as
 /// well.
 /// </summary>
+[Route("api/lowCode/applytablegroup")]
 public class ApplyTableGroupController : LowCodeController, IApplyTableGroupAppService
 {
     private readonly IApplyTableGroupAppService _applyTableGroupAppService;

@@ -8,6 +8,7 @@ namespace IxvoLio.Abp.LowCode.Controllers
     /// <summary>
     /// 导出表单
     /// </summary>
+    [Route("api/lowCode/office")]
     public class OfficeController : LowCodeController
     {
         private readonly IOfficeAppService _officeAppService;

@@ -11,6 +11,7 @@ namespace IxvoLio.Abp.LowCode.Controllers;
 /// Implements the package group service interface directly, so each action only delegates;
 /// interface changes require matching members here.
 /// </summary>
+[Route("api/lowCode/packagegroup")]
 public class PackageGroupController : LowCodeController, IPackageGroupAppService
 {
     private readonly IPackageGroupAppService _packageGroupoAppService;

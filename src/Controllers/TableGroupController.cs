@@ -10,6 +10,7 @@ namespace IxvoLio.Abp.LowCode.Controllers;
 /// Implementing ITableGroupAppService makes every interface change a required controller change
 /// too, so routes and service signatures stay in step.
 /// </summary>
+[Route("api/lowCode/tablegroup")]
 public class TableGroupController : LowCodeController, ITableGroupAppService
 {
     private readonly ITableGroupAppService _tableGroupAppService;
@@ -39,7 +40,7 @@ public class TableGroupController : LowCodeController, ITableGroupAppService
     /// <summary>
     /// POST rather than GET, so the paging and filter DTO can be sent in the request body.
     /// </summary>
-    [HttpPost]
+    [HttpPost("list")]
     public Task<Volo.Abp.Application.Dtos.PagedResultDto<TableGroupDto>> GetListAsync(TableGroupListDto input)
     {
         return _tableGroupAppService.GetListAsync(input);

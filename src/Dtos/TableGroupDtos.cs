@@ -1,0 +1,15 @@
+using Volo.Abp.Application.Dtos;
+
+namespace IxvoLio.Abp.LowCode.Dtos.TableGroupDtos;
+
+public class CreateOrUpdateTableGroupDto
+{
+    public string Name { get; set; } = null!;
+}
+
+public class TableGroupDto : CreateOrUpdateTableGroupDto
+{
+    public Guid Id { get; set; }
+}
+
+public class TableGroupListDto : PagedResultRequestDto;

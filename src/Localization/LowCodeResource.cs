@@ -1,0 +1,3 @@
+namespace IxvoLio.Abp.LowCode.Localization;
+
+public class LowCodeResource;
