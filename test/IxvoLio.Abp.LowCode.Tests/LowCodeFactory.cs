@@ -1,4 +1,6 @@
+using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 
@@ -15,12 +17,20 @@ public class LowCodeFactory : WebApplicationFactory<Program>
         builder.UseSetting("BlobFolder", Path.Combine(Folder, "blobs"));
     }
 
-    public async Task<T> GetAsync<T>(string url) => (await CreateClient().GetFromJsonAsync<T>(url))!;
-
-    public async Task<T> PostAsync<T>(string url, object? body)
+    public async Task<JsonNode?> CallAsync(HttpMethod method, string url, object? body = null, HttpStatusCode status = HttpStatusCode.OK)
     {
-        var response = await CreateClient().PostAsJsonAsync(url, body);
-        response.EnsureSuccessStatusCode();
-        return (await response.Content.ReadFromJsonAsync<T>())!;
+        var response = await CreateClient().SendAsync(new HttpRequestMessage(method, "api/lowCode/" + url)
+        {
+            Content = body as HttpContent ?? (body == null ? null : JsonContent.Create(body))
+        });
+        Assert.Equal(status, response.StatusCode);
+        var text = await response.Content.ReadAsStringAsync();
+        return text.Length == 0 ? null : JsonNode.Parse(text);
     }
+
+    public Task<JsonNode?> GetAsync(string url, HttpStatusCode status = HttpStatusCode.OK) => CallAsync(HttpMethod.Get, url, null, status);
+
+    public Task<JsonNode?> PostAsync(string url, object? body, HttpStatusCode status = HttpStatusCode.OK) => CallAsync(HttpMethod.Post, url, body, status);
+
+    public async Task<string> CreateAsync(string url, object body) => (string)(await PostAsync(url, body))!["id"]!;
 }
