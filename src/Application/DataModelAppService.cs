@@ -1,6 +1,188 @@
+using System.Globalization;
+using Dapper;
+using IxvoLio.Abp.LowCode.Entities;
+using IxvoLio.Abp.LowCode.EntityFrameworkCore;
+using Volo.Abp.Application.Dtos;
+using Volo.Abp.DependencyInjection;
+using Volo.Abp.Domain.Entities;
+
 namespace IxvoLio.Abp.LowCode.Application;
 
-public partial class TableAppService
+public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeProviderManager fieldTypeProviderManager)
+    : IDataModelAppService, ITransientDependency
 {
-    public Task PublishAsync(Guid id) => throw new NotImplementedException();
+    public async Task<string> InsertAsync(Guid tableId, Dictionary<string, string?> data)
+        => await InsertAsync(await LoadAsync(tableId), data);
+
+    public async Task<List<string>> InsertManyAsync(Guid tableId, List<Dictionary<string, string?>> list)
+    {
+        var table = await LoadAsync(tableId);
+        var ids = new List<string>();
+        foreach (var data in list)
+        {
+            ids.Add(await InsertAsync(table, data));
+        }
+        return ids;
+    }
+
+    public async Task<int> InsertAllAsync(Guid tableId, List<Dictionary<string, string?>> list)
+        => (await InsertManyAsync(tableId, list)).Count;
+
+    public async Task<int> UpdateAsync(Guid tableId, string id, Dictionary<string, string?> data)
+        => await UpdateAsync(await LoadAsync(tableId), id, data);
+
+    public async Task<List<object?>> UpdateManyAsync(Guid tableId, ICollection<Dictionary<string, object?>> list)
+    {
+        var table = await LoadAsync(tableId);
+        var ids = new List<object?>();
+        foreach (var row in list)
+        {
+            var id = table.Value("Id", row.First(pair => table.Column(pair.Key) == "Id").Value);
+            await UpdateAsync(table, (string)id!, row.Where(pair => table.Column(pair.Key) != "Id").ToDictionary());
+            ids.Add(id);
+        }
+        return ids;
+    }
+
+    public async Task<int> UpdateByFilterAsync(Guid tableId, UpdateManyDto input)
+    {
+        var table = await LoadAsync(tableId);
+        var parameters = new DynamicParameters();
+        var set = table.Set(input.Data, parameters);
+        return await table.Connection.ExecuteAsync($"UPDATE {table.Name} SET {set}{table.Where(input.Filter, parameters)}", parameters);
+    }
+
+    public async Task<int> DeleteAsync(Guid tableId, string id)
+        => await DeleteByFilterAsync(tableId, Equal("Id", id));
+
+    public async Task<int> DeleteByParentIdAsync(Guid tableId, string parentId)
+        => await DeleteByFilterAsync(tableId, Equal("ParentId", parentId));
+
+    public async Task<int> DeleteByFilterAsync(Guid tableId, FilterDto? filter = null)
+    {
+        var table = await LoadAsync(tableId);
+        var parameters = new DynamicParameters();
+        return await table.Connection.ExecuteAsync($"DELETE FROM {table.Name}{table.Where(filter, parameters)}", parameters);
+    }
+
+    public async Task<IDictionary<string, object?>?> GetAsync(Guid tableId, string id, string[]? fields = null)
+        => (await QueryAsync(await LoadAsync(tableId), Equal("Id", id), fields)).FirstOrDefault();
+
+    public async Task<IEnumerable<IDictionary<string, object?>>> GetListAsync(Guid tableId, FilterDto? filter = null)
+        => await QueryAsync(await LoadAsync(tableId), filter);
+
+    public async Task<long> GetCountAsync(Guid tableId, FilterDto? filter = null)
+        => await CountAsync(await LoadAsync(tableId), filter);
+
+    public async Task<PagedResultDto<IDictionary<string, object?>>> GetPagedListAsync(Guid tableId, FilterDto? filter = null, int skipCount = default, int maxResultCount = 10)
+    {
+        var table = await LoadAsync(tableId);
+        return new(await CountAsync(table, filter), await QueryAsync(table, filter, null, (skipCount, maxResultCount)));
+    }
+
+    public async Task<IDictionary<string, StandardDataModelDto?>?> GetStandardAsync(Guid tableId, string id, string[]? fields = null)
+    {
+        var table = await LoadAsync(tableId);
+        return (await QueryAsync(table, Equal("Id", id), fields)).Select(row => Standard(table, row)).FirstOrDefault();
+    }
+
+    public async Task<IEnumerable<IDictionary<string, StandardDataModelDto?>>> GetStandardListAsync(Guid tableId, FilterDto? filter = null)
+    {
+        var table = await LoadAsync(tableId);
+        return (await QueryAsync(table, filter)).Select(row => Standard(table, row)).ToList();
+    }
+
+    public async Task<PagedResultDto<IDictionary<string, StandardDataModelDto?>>> GetStandardPagedListAsync(Guid tableId, FilterDto? filter = null, int skipCount = default, int maxResultCount = 10)
+    {
+        var table = await LoadAsync(tableId);
+        var page = await GetPagedListAsync(tableId, filter, skipCount, maxResultCount);
+        return new(page.TotalCount, page.Items.Select(row => Standard(table, row)).ToList());
+    }
+
+    public Task<string> GetAverageAsync(Guid tableId, string field, FilterDto? filter = null) => AggregateAsync("AVG", tableId, field, filter);
+
+    public Task<string> GetSumAsync(Guid tableId, string field, FilterDto? filter = null) => AggregateAsync("SUM", tableId, field, filter);
+
+    public Task<string> GetMaxAsync(Guid tableId, string field, FilterDto? filter = null) => AggregateAsync("MAX", tableId, field, filter);
+
+    public Task<string> GetMinAsync(Guid tableId, string field, FilterDto? filter = null) => AggregateAsync("MIN", tableId, field, filter);
+
+    public async Task<bool> VerifyUniqueAsync(VerifyUniqueDto input)
+    {
+        var table = await LoadAsync(input.TableId);
+        var sql = $"SELECT COUNT(*) FROM {table.Name} WHERE {DataTableInfo.Quote(table.Column(input.Field))} IS @value AND (@id IS NULL OR \"Id\" <> @id)";
+        return await table.Connection.ExecuteScalarAsync<long>(sql, new { value = table.Value(input.Field, input.Value), id = input.Id }) == 0;
+    }
+
+    public Task<StandardDataModelDto?> ConvertDataModelAsync(ConvertDataModelDto input)
+        => Task.FromResult(fieldTypeProviderManager.Get(input.FieldType).Convert(input.Value));
+
+    public async Task<StandardDataModelDto?> ConvertDataModelAsync(ConvertDataModelByFieldIdDto input)
+    {
+        var field = await dbContext.Fields.FindAsync(input.FieldId) ?? throw new EntityNotFoundException(typeof(Field), input.FieldId);
+        return fieldTypeProviderManager.Get(field.FieldType).Convert(input.Value);
+    }
+
+    private Task<DataTableInfo> LoadAsync(Guid tableId) => DataTableInfo.LoadAsync(dbContext, fieldTypeProviderManager, tableId);
+
+    private static FilterDto Equal(string field, string? value)
+        => new() { Conditions = [new FilterConditionDto { Field = field, Operator = "=", Value = value }] };
+
+    private static async Task<string> InsertAsync(DataTableInfo table, Dictionary<string, string?> data)
+    {
+        var row = data.ToDictionary(pair => table.Column(pair.Key), pair => table.Value(pair.Key, pair.Value));
+        if (row.GetValueOrDefault("Id") == null)
+        {
+            row["Id"] = Guid.NewGuid().ToString();
+        }
+        var sql = $"INSERT INTO {table.Name} ({string.Join(", ", row.Keys.Select(DataTableInfo.Quote))}) VALUES ({string.Join(", ", row.Keys.Select((_, i) => $"@v{i}"))})";
+        await table.Connection.ExecuteAsync(sql, new DynamicParameters(row.Values.Select((value, i) => KeyValuePair.Create($"v{i}", value)).ToDictionary()));
+        return (string)row["Id"]!;
+    }
+
+    private static async Task<int> UpdateAsync<T>(DataTableInfo table, string id, IDictionary<string, T> data)
+    {
+        var parameters = new DynamicParameters();
+        var set = table.Set(data, parameters);
+        return await table.Connection.ExecuteAsync($"UPDATE {table.Name} SET {set}{table.Where(Equal("Id", id), parameters)}", parameters);
+    }
+
+    private static async Task<List<IDictionary<string, object?>>> QueryAsync(DataTableInfo table, FilterDto? filter, string[]? fields = null, (int Skip, int Take)? page = null)
+    {
+        var parameters = new DynamicParameters();
+        var columns = fields is { Length: > 0 } ? string.Join(", ", fields.Select(f => DataTableInfo.Quote(table.Column(f)))) : "*";
+        var sql = $"SELECT {columns} FROM {table.Name}{table.Where(filter, parameters)}";
+        if (page != null)
+        {
+            parameters.AddDynamicParams(new { skip = page.Value.Skip, take = page.Value.Take });
+            sql += " LIMIT @take OFFSET @skip";
+        }
+        var rows = await table.Connection.QueryAsync(sql, parameters);
+        return rows.Cast<IDictionary<string, object?>>().ToList();
+    }
+
+    private static async Task<long> CountAsync(DataTableInfo table, FilterDto? filter)
+    {
+        var parameters = new DynamicParameters();
+        return await table.Connection.ExecuteScalarAsync<long>($"SELECT COUNT(*) FROM {table.Name}{table.Where(filter, parameters)}", parameters);
+    }
+
+    private async Task<string> AggregateAsync(string function, Guid tableId, string field, FilterDto? filter)
+    {
+        var table = await LoadAsync(tableId);
+        var parameters = new DynamicParameters();
+        var sql = $"SELECT {function}({DataTableInfo.Quote(table.Column(field))}) FROM {table.Name}{table.Where(filter, parameters)}";
+        return Convert.ToString(await table.Connection.ExecuteScalarAsync(sql, parameters), CultureInfo.InvariantCulture) ?? "";
+    }
+
+    private static IDictionary<string, StandardDataModelDto?> Standard(DataTableInfo table, IDictionary<string, object?> row)
+        => row.ToDictionary(pair => pair.Key, pair => table.Standard(pair.Key, pair.Value));
+}
+
+public partial class DataModelAppService
+{
+    public Task ImportAsync(DataModelImportDto input) => throw new NotImplementedException();
+    public Task ImportAsync(DataModelImportByBlobDto input) => throw new NotImplementedException();
+    public Task ExportAsync(DataModelExportExportDto input) => throw new NotImplementedException();
+    public Task ExportAsync(DataModelExportByTemplateDto input) => throw new NotImplementedException();
 }

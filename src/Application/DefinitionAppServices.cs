@@ -1,3 +1,4 @@
+using Dapper;
 using IxvoLio.Abp.LowCode.Dtos.DesignDtos;
 using IxvoLio.Abp.LowCode.Dtos.FieldDtos;
 using IxvoLio.Abp.LowCode.Dtos.GroupDtos;
@@ -48,7 +49,7 @@ public class PackageAppService(LowCodeDbContext dbContext)
         => query.Where(p => input.PackageGroupId == null || p.PackageGroupId == input.PackageGroupId);
 }
 
-public partial class TableAppService(LowCodeDbContext dbContext)
+public class TableAppService(LowCodeDbContext dbContext, IFieldTypeProviderManager fieldTypeProviderManager)
     : LowCodeCrudAppService<Table, TableDto, TableListDto, CreateTableDto, UpdateTableDto>(dbContext), ITableAppService
 {
     public async Task<List<TableDto>> GetAllListAsync(TableListDto input)
@@ -56,6 +57,25 @@ public partial class TableAppService(LowCodeDbContext dbContext)
 
     public async Task<TableDto> GetAsync(Guid packageId, string code)
         => await FindAsync(packageId, code) ?? throw new EntityNotFoundException(typeof(Table), code);
+
+    // Creates the data table, or adds the columns of the fields created since it was published.
+    public async Task PublishAsync(Guid id)
+    {
+        var table = await GetEntityAsync(id);
+        var data = await DataTableInfo.LoadAsync(DbContext, fieldTypeProviderManager, id);
+        var existing = (await data.Connection.QueryAsync<string>("SELECT name FROM pragma_table_info(@name)", new { name = data.TableName })).ToList();
+        if (existing.Count == 0)
+        {
+            await data.Connection.ExecuteAsync($"CREATE TABLE {data.Name} (\"Id\" TEXT PRIMARY KEY, \"ParentId\" TEXT)");
+            existing = ["Id", "ParentId"];
+        }
+        foreach (var column in data.Columns.Where(c => !existing.Contains(c.Key, StringComparer.OrdinalIgnoreCase)))
+        {
+            await data.Connection.ExecuteAsync($"ALTER TABLE {data.Name} ADD COLUMN {DataTableInfo.Quote(column.Key)} {column.Value.ColumnType}");
+        }
+        table.IsPublished = true;
+        await DbContext.SaveChangesAsync();
+    }
 
     public Task<TableDto?> FindAsync(Guid packageId, string code) => FirstOrNullAsync(t => t.PackageId == packageId && t.Code == code);
 

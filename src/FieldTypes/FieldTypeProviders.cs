@@ -16,7 +16,7 @@ public abstract class FieldTypeProvider(int id, string name, string columnType) 
     {
         var text = value is JsonElement json
             ? json.ValueKind switch { JsonValueKind.Null => null, JsonValueKind.String => json.GetString(), _ => json.GetRawText() }
-            : System.Convert.ToString(value, CultureInfo.InvariantCulture);
+            : value == null ? null : System.Convert.ToString(value, CultureInfo.InvariantCulture);
         return text == null ? null : Parse(text) ?? throw new UserFriendlyException($"“{text}”不是有效的{name}");
     }
 

@@ -25,7 +25,8 @@ public class LowCodeFactory : WebApplicationFactory<Program>
         });
         Assert.Equal(status, response.StatusCode);
         var text = await response.Content.ReadAsStringAsync();
-        return text.Length == 0 ? null : JsonNode.Parse(text);
+        return response.Content.Headers.ContentType?.MediaType == "text/plain" ? JsonValue.Create(text)
+            : text.Length == 0 ? null : JsonNode.Parse(text);
     }
 
     public Task<JsonNode?> GetAsync(string url, HttpStatusCode status = HttpStatusCode.OK) => CallAsync(HttpMethod.Get, url, null, status);
