@@ -125,7 +125,7 @@ public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeP
 
     private Task<DataTableInfo> LoadAsync(Guid tableId) => DataTableInfo.LoadAsync(dbContext, fieldTypeProviderManager, tableId);
 
-    private static FilterDto Equal(string field, string? value)
+    internal static FilterDto Equal(string field, string? value)
         => new() { Conditions = [new FilterConditionDto { Field = field, Operator = "=", Value = value }] };
 
     private static async Task<string> InsertAsync(DataTableInfo table, Dictionary<string, string?> data)

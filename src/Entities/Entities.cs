@@ -61,3 +61,43 @@ public class Design : IEntity
     public string? Content { get; set; }
     public bool IsPublished { get; set; }
 }
+
+public class Apply : IEntity
+{
+    public Guid Id { get; set; }
+    public string Name { get; set; } = null!;
+    public string ProviderKey { get; set; } = null!;
+    public List<ApplyTableGroup> ApplyTableGroups { get; set; } = [];
+}
+
+public class ApplyTableGroup : IEntity
+{
+    public Guid Id { get; set; }
+    public Guid ApplyId { get; set; }
+    public string Name { get; set; } = null!;
+    public List<ApplyTable> ApplyTables { get; set; } = [];
+}
+
+public class ApplyTable : IEntity
+{
+    public Guid Id { get; set; }
+    public Guid ApplyTableGroupId { get; set; }
+    public Guid TableId { get; set; }
+    public List<ApplyFieldGroup> ApplyFieldGroups { get; set; } = [];
+}
+
+public class ApplyFieldGroup : IEntity
+{
+    public Guid Id { get; set; }
+    public Guid ApplyTableId { get; set; }
+    public string Name { get; set; } = null!;
+    public List<ApplyField> ApplyFields { get; set; } = [];
+}
+
+public class ApplyField : IEntity
+{
+    public Guid Id { get; set; }
+    public Guid ApplyFieldGroupId { get; set; }
+    public Guid FieldId { get; set; }
+    public bool IsRequired { get; set; }
+}
