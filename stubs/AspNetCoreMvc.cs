@@ -1,6 +1,5 @@
-// Stand-in for Volo.Abp.AspNetCore.Mvc, which the registry does not serve: the controller base, the
-// MVC options and module, and the ABP behaviour the controllers rely on (body binding of DTOs, 400 on
-// an invalid model state, 404/403 for the ABP exceptions).
+// Stand-in for Volo.Abp.AspNetCore.Mvc (not served): controller base, options, and the MVC module
+// with ABP's DTO body binding, 400 on invalid input and 404/403 for the ABP exceptions.
 using System.ComponentModel;
 using System.Reflection;
 using Microsoft.AspNetCore.Mvc;

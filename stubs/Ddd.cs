@@ -1,5 +1,5 @@
-// Stand-in for Volo.Abp.Ddd.Application.Contracts and Volo.Abp.Ddd.Domain, which the registry does
-// not serve: paging DTOs, the application service contracts and the not-found exception.
+// Stand-in for Volo.Abp.Ddd.Application.Contracts and .Ddd.Domain (not served): paging DTOs,
+// service contracts and the not-found exception.
 using System.ComponentModel.DataAnnotations;
 
 namespace Volo.Abp.Application.Dtos

@@ -1,5 +1,4 @@
-// Stand-in for Volo.Abp.Localization and Volo.Abp.UI, which the registry does not serve: the
-// resource list of the localization options and the shared UI resource type.
+// Stand-in for Volo.Abp.Localization and Volo.Abp.UI (not served): localization resources, AbpUiResource.
 namespace Volo.Abp.Localization
 {
     public class AbpLocalizationOptions
@@ -14,13 +13,11 @@ namespace Volo.Abp.Localization
         public LocalizationResource Get<TResource>() => this[typeof(TResource)];
     }
 
-    public class LocalizationResource
+    public class LocalizationResource : List<Type>
     {
-        public List<Type> BaseResourceTypes { get; } = [];
-
         public LocalizationResource AddBaseTypes(params Type[] types)
         {
-            BaseResourceTypes.AddRange(types);
+            AddRange(types);
             return this;
         }
     }

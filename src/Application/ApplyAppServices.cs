@@ -3,10 +3,7 @@ using IxvoLio.Abp.LowCode.Dtos.ApplyFieldDtos;
 using IxvoLio.Abp.LowCode.Dtos.ApplyFieldGroupDtos;
 using IxvoLio.Abp.LowCode.Dtos.ApplyTableDtos;
 using IxvoLio.Abp.LowCode.Dtos.ApplyTableGroupDtos;
-using IxvoLio.Abp.LowCode.Entities;
-using IxvoLio.Abp.LowCode.EntityFrameworkCore;
 using Mapster;
-using Microsoft.EntityFrameworkCore;
 
 namespace IxvoLio.Abp.LowCode.Application;
 
@@ -64,8 +61,8 @@ public class ApplyTableAppService(LowCodeDbContext dbContext, IDataModelAppServi
         return details;
     }
 
-    // The data rows of each table of the group, keyed by table code; null when the group is not the provider key's.
-    public async Task<object?> StructDataAsync(string providerKey, Guid tableGroupId, string bussinessVal, string bussinessKey = "ParentId")
+    // Each table's rows keyed by table code; null when the group is not the provider key's.
+    public async Task<object?> StructDataAsync(string providerKey, Guid tableGroupId, string bussinessVal, string bussinessKey)
     {
         var group = await DbContext.ApplyTableGroupsOf(providerKey).FirstOrDefaultAsync(g => g.Id == tableGroupId);
         if (group == null)
@@ -87,7 +84,7 @@ public class ApplyTableAppService(LowCodeDbContext dbContext, IDataModelAppServi
         return await MissingAsync(await GetEntityAsync(checkDataDto.ApplyTableId), code => data.GetValueOrDefault(code));
     }
 
-    public async Task<List<string>> SpeedCheckDataAsync(string providerKey, string bussinessVal, string bussinessKey = "ParentId")
+    public async Task<List<string>> SpeedCheckDataAsync(string providerKey, string bussinessVal, string bussinessKey)
     {
         var missing = new List<string>();
         foreach (var applyTable in (await DbContext.ApplyTableGroupsOf(providerKey).ToListAsync()).SelectMany(g => g.ApplyTables))

@@ -1,14 +1,13 @@
 using System.Globalization;
 using Dapper;
-using IxvoLio.Abp.LowCode.Entities;
-using IxvoLio.Abp.LowCode.EntityFrameworkCore;
-using Volo.Abp.Application.Dtos;
+using MiniExcelLibs;
+using Volo.Abp.BlobStoring;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Entities;
 
 namespace IxvoLio.Abp.LowCode.Application;
 
-public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeProviderManager fieldTypeProviderManager)
+public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeProviderManager fieldTypeProviderManager, IBlobContainer blobContainer)
     : IDataModelAppService, ITransientDependency
 {
     public async Task<string> InsertAsync(Guid tableId, Dictionary<string, string?> data)
@@ -29,7 +28,7 @@ public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeP
         => (await InsertManyAsync(tableId, list)).Count;
 
     public async Task<int> UpdateAsync(Guid tableId, string id, Dictionary<string, string?> data)
-        => await UpdateAsync(await LoadAsync(tableId), id, data);
+        => await UpdateAsync(await LoadAsync(tableId), Equal("Id", id), data);
 
     public async Task<List<object?>> UpdateManyAsync(Guid tableId, ICollection<Dictionary<string, object?>> list)
     {
@@ -38,19 +37,14 @@ public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeP
         foreach (var row in list)
         {
             var id = table.Value("Id", row.First(pair => table.Column(pair.Key) == "Id").Value);
-            await UpdateAsync(table, (string)id!, row.Where(pair => table.Column(pair.Key) != "Id").ToDictionary());
+            await UpdateAsync(table, Equal("Id", (string?)id), row.Where(pair => table.Column(pair.Key) != "Id").ToDictionary());
             ids.Add(id);
         }
         return ids;
     }
 
     public async Task<int> UpdateByFilterAsync(Guid tableId, UpdateManyDto input)
-    {
-        var table = await LoadAsync(tableId);
-        var parameters = new DynamicParameters();
-        var set = table.Set(input.Data, parameters);
-        return await table.Connection.ExecuteAsync($"UPDATE {table.Name} SET {set}{table.Where(input.Filter, parameters)}", parameters);
-    }
+        => await UpdateAsync(await LoadAsync(tableId), input.Filter, input.Data);
 
     public async Task<int> DeleteAsync(Guid tableId, string id)
         => await DeleteByFilterAsync(tableId, Equal("Id", id));
@@ -58,54 +52,54 @@ public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeP
     public async Task<int> DeleteByParentIdAsync(Guid tableId, string parentId)
         => await DeleteByFilterAsync(tableId, Equal("ParentId", parentId));
 
-    public async Task<int> DeleteByFilterAsync(Guid tableId, FilterDto? filter = null)
+    public async Task<int> DeleteByFilterAsync(Guid tableId, FilterDto? filter)
     {
         var table = await LoadAsync(tableId);
         var parameters = new DynamicParameters();
         return await table.Connection.ExecuteAsync($"DELETE FROM {table.Name}{table.Where(filter, parameters)}", parameters);
     }
 
-    public async Task<IDictionary<string, object?>?> GetAsync(Guid tableId, string id, string[]? fields = null)
+    public async Task<IDictionary<string, object?>?> GetAsync(Guid tableId, string id, string[]? fields)
         => (await QueryAsync(await LoadAsync(tableId), Equal("Id", id), fields)).FirstOrDefault();
 
-    public async Task<IEnumerable<IDictionary<string, object?>>> GetListAsync(Guid tableId, FilterDto? filter = null)
+    public async Task<IEnumerable<IDictionary<string, object?>>> GetListAsync(Guid tableId, FilterDto? filter)
         => await QueryAsync(await LoadAsync(tableId), filter);
 
-    public async Task<long> GetCountAsync(Guid tableId, FilterDto? filter = null)
+    public async Task<long> GetCountAsync(Guid tableId, FilterDto? filter)
         => await CountAsync(await LoadAsync(tableId), filter);
 
-    public async Task<PagedResultDto<IDictionary<string, object?>>> GetPagedListAsync(Guid tableId, FilterDto? filter = null, int skipCount = default, int maxResultCount = 10)
+    public async Task<PagedResultDto<IDictionary<string, object?>>> GetPagedListAsync(Guid tableId, FilterDto? filter, int skipCount, int maxResultCount)
     {
         var table = await LoadAsync(tableId);
         return new(await CountAsync(table, filter), await QueryAsync(table, filter, null, (skipCount, maxResultCount)));
     }
 
-    public async Task<IDictionary<string, StandardDataModelDto?>?> GetStandardAsync(Guid tableId, string id, string[]? fields = null)
+    public async Task<IDictionary<string, StandardDataModelDto?>?> GetStandardAsync(Guid tableId, string id, string[]? fields)
     {
         var table = await LoadAsync(tableId);
         return (await QueryAsync(table, Equal("Id", id), fields)).Select(row => Standard(table, row)).FirstOrDefault();
     }
 
-    public async Task<IEnumerable<IDictionary<string, StandardDataModelDto?>>> GetStandardListAsync(Guid tableId, FilterDto? filter = null)
+    public async Task<IEnumerable<IDictionary<string, StandardDataModelDto?>>> GetStandardListAsync(Guid tableId, FilterDto? filter)
     {
         var table = await LoadAsync(tableId);
         return (await QueryAsync(table, filter)).Select(row => Standard(table, row)).ToList();
     }
 
-    public async Task<PagedResultDto<IDictionary<string, StandardDataModelDto?>>> GetStandardPagedListAsync(Guid tableId, FilterDto? filter = null, int skipCount = default, int maxResultCount = 10)
+    public async Task<PagedResultDto<IDictionary<string, StandardDataModelDto?>>> GetStandardPagedListAsync(Guid tableId, FilterDto? filter, int skipCount, int maxResultCount)
     {
         var table = await LoadAsync(tableId);
         var page = await GetPagedListAsync(tableId, filter, skipCount, maxResultCount);
         return new(page.TotalCount, page.Items.Select(row => Standard(table, row)).ToList());
     }
 
-    public Task<string> GetAverageAsync(Guid tableId, string field, FilterDto? filter = null) => AggregateAsync("AVG", tableId, field, filter);
+    public Task<string> GetAverageAsync(Guid tableId, string field, FilterDto? filter) => AggregateAsync("AVG", tableId, field, filter);
 
-    public Task<string> GetSumAsync(Guid tableId, string field, FilterDto? filter = null) => AggregateAsync("SUM", tableId, field, filter);
+    public Task<string> GetSumAsync(Guid tableId, string field, FilterDto? filter) => AggregateAsync("SUM", tableId, field, filter);
 
-    public Task<string> GetMaxAsync(Guid tableId, string field, FilterDto? filter = null) => AggregateAsync("MAX", tableId, field, filter);
+    public Task<string> GetMaxAsync(Guid tableId, string field, FilterDto? filter) => AggregateAsync("MAX", tableId, field, filter);
 
-    public Task<string> GetMinAsync(Guid tableId, string field, FilterDto? filter = null) => AggregateAsync("MIN", tableId, field, filter);
+    public Task<string> GetMinAsync(Guid tableId, string field, FilterDto? filter) => AggregateAsync("MIN", tableId, field, filter);
 
     public async Task<bool> VerifyUniqueAsync(VerifyUniqueDto input)
     {
@@ -140,11 +134,11 @@ public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeP
         return (string)row["Id"]!;
     }
 
-    private static async Task<int> UpdateAsync<T>(DataTableInfo table, string id, IDictionary<string, T> data)
+    private static async Task<int> UpdateAsync<T>(DataTableInfo table, FilterDto? filter, IDictionary<string, T> data)
     {
         var parameters = new DynamicParameters();
         var set = table.Set(data, parameters);
-        return await table.Connection.ExecuteAsync($"UPDATE {table.Name} SET {set}{table.Where(Equal("Id", id), parameters)}", parameters);
+        return await table.Connection.ExecuteAsync($"UPDATE {table.Name} SET {set}{table.Where(filter, parameters)}", parameters);
     }
 
     private static async Task<List<IDictionary<string, object?>>> QueryAsync(DataTableInfo table, FilterDto? filter, string[]? fields = null, (int Skip, int Take)? page = null)
@@ -181,8 +175,45 @@ public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeP
 
 public partial class DataModelAppService
 {
-    public Task ImportAsync(DataModelImportDto input) => throw new NotImplementedException();
-    public Task ImportAsync(DataModelImportByBlobDto input) => throw new NotImplementedException();
-    public Task ExportAsync(DataModelExportExportDto input) => throw new NotImplementedException();
-    public Task ExportAsync(DataModelExportByTemplateDto input) => throw new NotImplementedException();
+    public async Task ImportAsync(DataModelImportDto input)
+    {
+        await using var stream = input.File.OpenReadStream();
+        await ImportAsync(input.TableId, stream);
+    }
+
+    public async Task ImportAsync(DataModelImportByBlobDto input)
+    {
+        await using var stream = await blobContainer.GetAsync(input.BlobName);
+        await ImportAsync(input.TableId, stream);
+    }
+
+    public async Task ExportAsync(DataModelExportExportDto input)
+    {
+        var stream = new MemoryStream();
+        await stream.SaveAsAsync(await GetListAsync(input.TableId, input.Filter));
+        await SaveAsync(input.BlobName, stream);
+    }
+
+    public async Task ExportAsync(DataModelExportByTemplateDto input)
+    {
+        var rows = await GetListAsync(input.TableId, input.Filter);
+        await using var template = await blobContainer.GetAsync(input.TemplateBlobName);
+        var stream = new MemoryStream();
+        await stream.SaveAsByTemplateAsync(template, new Dictionary<string, object> { ["rows"] = rows });
+        await SaveAsync(input.BlobName, stream);
+    }
+
+    // Inserts a row per sheet row; the first row holds the field codes.
+    private async Task ImportAsync(Guid tableId, Stream stream)
+    {
+        var rows = (await stream.QueryAsync(useHeaderRow: true)).Cast<IDictionary<string, object?>>();
+        await InsertManyAsync(tableId, rows.Select(row => row.ToDictionary(
+            cell => cell.Key, cell => cell.Value == null ? null : Convert.ToString(cell.Value, CultureInfo.InvariantCulture))).ToList());
+    }
+
+    private async Task SaveAsync(string blobName, MemoryStream stream)
+    {
+        stream.Position = 0;
+        await blobContainer.SaveAsync(blobName, stream, true);
+    }
 }

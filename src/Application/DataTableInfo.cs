@@ -1,15 +1,11 @@
 using System.Data.Common;
 using Dapper;
-using IxvoLio.Abp.LowCode.Entities;
-using IxvoLio.Abp.LowCode.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore;
 using Volo.Abp;
 using Volo.Abp.Domain.Entities;
 
 namespace IxvoLio.Abp.LowCode.Application;
 
-// The SQLite data table of a table definition: its name, its columns with their field type
-// providers, and the SQL pieces built from what a caller names.
+// The data table of a table definition: name, columns with their field types, and checked SQL pieces.
 public class DataTableInfo(string name, Dictionary<string, IFieldTypeProvider> columns, DbConnection connection)
 {
     private static readonly string[] Operators = ["=", "!=", ">", ">=", "<", "<=", "like"];

@@ -6,9 +6,6 @@ using IxvoLio.Abp.LowCode.Dtos.PackageDtos;
 using IxvoLio.Abp.LowCode.Dtos.PackageGroupDtos;
 using IxvoLio.Abp.LowCode.Dtos.TableDtos;
 using IxvoLio.Abp.LowCode.Dtos.TableGroupDtos;
-using IxvoLio.Abp.LowCode.Entities;
-using IxvoLio.Abp.LowCode.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Domain.Entities;
 
 namespace IxvoLio.Abp.LowCode.Application;
@@ -21,7 +18,7 @@ public class PackageGroupAppService(LowCodeDbContext dbContext)
     public async Task<PackageGroupDto> PackageGroupAsync(Guid packageGroupId)
         => Tree(await GetEntityAsync(packageGroupId), await Query.ToListAsync());
 
-    public async Task<List<PackageGroupDto>> List(int flag = -1)
+    public async Task<List<PackageGroupDto>> List(int flag)
     {
         var groups = await Query.Where(g => flag == -1 || g.Flag == flag).ToListAsync();
         return groups.Where(g => groups.All(parent => parent.Id != g.ParentId)).Select(g => Tree(g, groups)).ToList();
@@ -52,9 +49,6 @@ public class PackageAppService(LowCodeDbContext dbContext)
 public class TableAppService(LowCodeDbContext dbContext, IFieldTypeProviderManager fieldTypeProviderManager)
     : LowCodeCrudAppService<Table, TableDto, TableListDto, CreateTableDto, UpdateTableDto>(dbContext), ITableAppService
 {
-    public async Task<List<TableDto>> GetAllListAsync(TableListDto input)
-        => (await Filter(Query, input).ToListAsync()).Select(Map).ToList();
-
     public async Task<TableDto> GetAsync(Guid packageId, string code)
         => await FindAsync(packageId, code) ?? throw new EntityNotFoundException(typeof(Table), code);
 
@@ -113,9 +107,6 @@ public class FieldAppService(LowCodeDbContext dbContext)
 public class GroupAppService(LowCodeDbContext dbContext)
     : LowCodeCrudAppService<Group, GroupDto, GroupListDto, CreateGroupDto, UpdateGroupDto>(dbContext), IGroupAppService
 {
-    public async Task<List<GroupDto>> GetAllListAsync(GroupListDto input)
-        => (await Filter(Query, input).ToListAsync()).Select(Map).ToList();
-
     public Task<GroupDto?> FindAsync(Guid? parentId, string code) => FirstOrNullAsync(g => g.ParentId == parentId && g.Code == code);
 
     protected override IQueryable<Group> Filter(IQueryable<Group> query, GroupListDto input)

@@ -1,9 +1,5 @@
 using System.Linq.Expressions;
-using IxvoLio.Abp.LowCode.Entities;
-using IxvoLio.Abp.LowCode.EntityFrameworkCore;
 using Mapster;
-using Microsoft.EntityFrameworkCore;
-using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Entities;
@@ -30,6 +26,8 @@ public abstract class LowCodeCrudAppService<TEntity, TDto, TListInput, TCreateIn
         var items = await query.Skip(input.SkipCount).Take(input.MaxResultCount).ToListAsync();
         return new PagedResultDto<TDto>(await query.LongCountAsync(), items.Select(Map).ToList());
     }
+
+    public async Task<List<TDto>> GetAllListAsync(TListInput input) => (await Filter(Query, input).ToListAsync()).Select(Map).ToList();
 
     public virtual async Task<TDto> CreateAsync(TCreateInput input)
     {

@@ -10,7 +10,6 @@ using IxvoLio.Abp.LowCode.Dtos.PackageDtos;
 using IxvoLio.Abp.LowCode.Dtos.PackageGroupDtos;
 using IxvoLio.Abp.LowCode.Dtos.TableDtos;
 using IxvoLio.Abp.LowCode.Dtos.TableGroupDtos;
-using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 
 namespace IxvoLio.Abp.LowCode;
@@ -31,9 +30,9 @@ public interface IApplyTableAppService : ICrudAppService<ApplyTableDto, Guid, Ap
 {
     Task<ApplyTableDto> ApplyTableAsync(Guid applyTableId);
     Task<List<TableDetailDto>> TableListAsync(Guid appTableGroupId);
-    Task<object?> StructDataAsync(string providerKey, Guid tableGroupId, string bussinessVal, string bussinessKey = "ParentId");
+    Task<object?> StructDataAsync(string providerKey, Guid tableGroupId, string bussinessVal, string bussinessKey);
     Task<List<string>> CheckDataAsync(CheckDataDto checkDataDto);
-    Task<List<string>> SpeedCheckDataAsync(string providerKey, string bussinessVal, string bussinessKey = "ParentId");
+    Task<List<string>> SpeedCheckDataAsync(string providerKey, string bussinessVal, string bussinessKey);
 }
 
 public interface IApplyFieldGroupAppService : ICrudAppService<ApplyFieldGroupDto, Guid, ApplyFieldGroupListDto, CreateOrUpdateApplyFieldGroupDto, CreateOrUpdateApplyFieldGroupDto>
@@ -110,18 +109,18 @@ public interface IOfficeAppService : IApplicationService
 public interface IDataModelAppService : IApplicationService
 {
     Task<int> DeleteByParentIdAsync(Guid tableId, string parentId);
-    Task<int> DeleteByFilterAsync(Guid tableId, FilterDto? filter = null);
-    Task<string> GetAverageAsync(Guid tableId, string field, FilterDto? filter = null);
-    Task<IDictionary<string, object?>?> GetAsync(Guid tableId, string id, string[]? fields = null);
-    Task<IEnumerable<IDictionary<string, object?>>> GetListAsync(Guid tableId, FilterDto? filter = null);
-    Task<long> GetCountAsync(Guid tableId, FilterDto? filter = null);
-    Task<string> GetSumAsync(Guid tableId, string field, FilterDto? filter = null);
-    Task<string> GetMaxAsync(Guid tableId, string field, FilterDto? filter = null);
-    Task<string> GetMinAsync(Guid tableId, string field, FilterDto? filter = null);
-    Task<PagedResultDto<IDictionary<string, object?>>> GetPagedListAsync(Guid tableId, FilterDto? filter = null, int skipCount = default, int maxResultCount = 10);
-    Task<IDictionary<string, StandardDataModelDto?>?> GetStandardAsync(Guid tableId, string id, string[]? fields = null);
-    Task<IEnumerable<IDictionary<string, StandardDataModelDto?>>> GetStandardListAsync(Guid tableId, FilterDto? filter = null);
-    Task<PagedResultDto<IDictionary<string, StandardDataModelDto?>>> GetStandardPagedListAsync(Guid tableId, FilterDto? filter = null, int skipCount = default, int maxResultCount = 10);
+    Task<int> DeleteByFilterAsync(Guid tableId, FilterDto? filter);
+    Task<string> GetAverageAsync(Guid tableId, string field, FilterDto? filter);
+    Task<IDictionary<string, object?>?> GetAsync(Guid tableId, string id, string[]? fields);
+    Task<IEnumerable<IDictionary<string, object?>>> GetListAsync(Guid tableId, FilterDto? filter);
+    Task<long> GetCountAsync(Guid tableId, FilterDto? filter);
+    Task<string> GetSumAsync(Guid tableId, string field, FilterDto? filter);
+    Task<string> GetMaxAsync(Guid tableId, string field, FilterDto? filter);
+    Task<string> GetMinAsync(Guid tableId, string field, FilterDto? filter);
+    Task<PagedResultDto<IDictionary<string, object?>>> GetPagedListAsync(Guid tableId, FilterDto? filter, int skipCount, int maxResultCount);
+    Task<IDictionary<string, StandardDataModelDto?>?> GetStandardAsync(Guid tableId, string id, string[]? fields);
+    Task<IEnumerable<IDictionary<string, StandardDataModelDto?>>> GetStandardListAsync(Guid tableId, FilterDto? filter);
+    Task<PagedResultDto<IDictionary<string, StandardDataModelDto?>>> GetStandardPagedListAsync(Guid tableId, FilterDto? filter, int skipCount, int maxResultCount);
     Task<bool> VerifyUniqueAsync(VerifyUniqueDto input);
     Task<StandardDataModelDto?> ConvertDataModelAsync(ConvertDataModelDto input);
     Task<StandardDataModelDto?> ConvertDataModelAsync(ConvertDataModelByFieldIdDto input);

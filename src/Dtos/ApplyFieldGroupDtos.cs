@@ -1,5 +1,4 @@
 using IxvoLio.Abp.LowCode.Dtos.ApplyFieldDtos;
-using Volo.Abp.Application.Dtos;
 
 namespace IxvoLio.Abp.LowCode.Dtos.ApplyFieldGroupDtos;
 

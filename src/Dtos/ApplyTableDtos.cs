@@ -1,6 +1,5 @@
 using IxvoLio.Abp.LowCode.Dtos.ApplyFieldDtos;
 using IxvoLio.Abp.LowCode.Dtos.ApplyFieldGroupDtos;
-using Volo.Abp.Application.Dtos;
 
 namespace IxvoLio.Abp.LowCode.Dtos.ApplyTableDtos;
 

@@ -1,5 +1,4 @@
 using IxvoLio.Abp.LowCode.Dtos.ApplyTableDtos;
-using Volo.Abp.Application.Dtos;
 
 namespace IxvoLio.Abp.LowCode.Dtos.ApplyTableGroupDtos;
 

@@ -1,5 +1,3 @@
-using Volo.Abp.Application.Dtos;
-
 namespace IxvoLio.Abp.LowCode.Dtos.GroupDtos;
 
 public class CreateGroupDto

@@ -1,6 +1,3 @@
-using IxvoLio.Abp.LowCode.Entities;
-using Microsoft.EntityFrameworkCore;
-
 namespace IxvoLio.Abp.LowCode.EntityFrameworkCore;
 
 public class LowCodeDbContext(DbContextOptions<LowCodeDbContext> options) : DbContext(options)
