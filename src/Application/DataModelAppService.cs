@@ -89,8 +89,8 @@ public partial class DataModelAppService(LowCodeDbContext dbContext, IFieldTypeP
     public async Task<PagedResultDto<IDictionary<string, StandardDataModelDto?>>> GetStandardPagedListAsync(Guid tableId, FilterDto? filter, int skipCount, int maxResultCount)
     {
         var table = await LoadAsync(tableId);
-        var page = await GetPagedListAsync(tableId, filter, skipCount, maxResultCount);
-        return new(page.TotalCount, page.Items.Select(row => Standard(table, row)).ToList());
+        var rows = await QueryAsync(table, filter, null, (skipCount, maxResultCount));
+        return new(await CountAsync(table, filter), rows.Select(row => Standard(table, row)).ToList());
     }
 
     public Task<string> GetAverageAsync(Guid tableId, string field, FilterDto? filter) => AggregateAsync("AVG", tableId, field, filter);
