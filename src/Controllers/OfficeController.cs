@@ -33,8 +33,8 @@ namespace IxvoLio.Abp.LowCode.Controllers
             if (file != null)
             {
                 // The download name is the prefix plus a local timestamp such as 20240131154500,
-                // with no ".xlsx" extension appended.
-                return File(file, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", "指标" + DateTime.Now.ToString("yyyyMMddHHmmss"));
+                // and the ".xlsx" extension.
+                return File(file, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", "指标" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xlsx");
             }
             return Content(string.Empty);
         }
@@ -48,8 +48,8 @@ namespace IxvoLio.Abp.LowCode.Controllers
             var file = await _officeAppService.ExportFieldAsync(tableId);
             if (file != null)
             {
-                // Same null handling and extension-less timestamped name as the indicator export.
-                return File(file, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", "字段" + DateTime.Now.ToString("yyyyMMddHHmmss"));
+                // Same null handling and timestamped ".xlsx" name as the indicator export.
+                return File(file, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", "字段" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xlsx");
             }
             return Content(string.Empty);
         }

@@ -22,9 +22,10 @@ public class OfficeTests(LowCodeFactory factory) : IClassFixture<LowCodeFactory>
         return new() { { new StringContent(_table), "TableId" }, { new ByteArrayContent(file.ToArray()), "File", "data.xlsx" } };
     }
 
-    private async Task<byte[]> DownloadAsync(string url, object? body = null)
+    private async Task<byte[]> DownloadAsync(string url, object? body = null, string extension = "")
     {
         var response = await factory.CreateClient().PostAsync("api/lowCode/office/" + url, body == null ? null : JsonContent.Create(body));
+        Assert.EndsWith(extension, response.Content.Headers.ContentDisposition?.FileNameStar ?? "");
         return await response.Content.ReadAsByteArrayAsync();
     }
 
@@ -60,8 +61,8 @@ public class OfficeTests(LowCodeFactory factory) : IClassFixture<LowCodeFactory>
     public async Task Office_exports_tables_fields_and_a_row_as_pdf()
     {
         var id = await TableAsync();
-        Assert.Equal("人员", Rows(new MemoryStream(await DownloadAsync($"ExportTable?packageId={_package}"))).Single()["Name"]);
-        Assert.Equal("数字", Rows(new MemoryStream(await DownloadAsync($"ExportField?tableId={_table}")))[1]["FieldType"]);
+        Assert.Equal("人员", Rows(new MemoryStream(await DownloadAsync($"ExportTable?packageId={_package}", extension: ".xlsx"))).Single()["Name"]);
+        Assert.Equal("数字", Rows(new MemoryStream(await DownloadAsync($"ExportField?tableId={_table}", extension: ".xlsx")))[1]["FieldType"]);
         Assert.Equal("%PDF"u8.ToArray(), (await DownloadAsync("DownLoadTemplate", new { tableId = _table, id }))[..4]);
         Assert.Empty(await DownloadAsync("DownLoadTemplate", new { tableId = _table, id = "none" }));
     }
