@@ -11,48 +11,48 @@ namespace IxvoLio.Abp.LowCode.Controllers;
 [Route($"api/lowCode/group")]
 public class GroupController: LowCodeController, IGroupAppService
 {
-    private readonly IGroupAppService _groupoAppService;
+    private readonly IGroupAppService _groupAppService;
 
-    public GroupController(IGroupAppService groupoAppService)
+    public GroupController(IGroupAppService groupAppService)
     {
-        _groupoAppService = groupoAppService;
+        _groupAppService = groupAppService;
     }
 
     [HttpGet]
     [Route("{id}")]
     public async Task<GroupDto> GetAsync(Guid id)
-        => await _groupoAppService.GetAsync(id).ConfigureAwait(false);
+        => await _groupAppService.GetAsync(id).ConfigureAwait(false);
 
     [HttpGet]
     public async Task<PagedResultDto<GroupDto>> GetListAsync(GroupListDto input)
-        => await _groupoAppService.GetListAsync(input).ConfigureAwait(false);
+        => await _groupAppService.GetListAsync(input).ConfigureAwait(false);
 
     [HttpPost]
     public async Task<GroupDto> CreateAsync(CreateGroupDto input)
-        => await _groupoAppService.CreateAsync(input).ConfigureAwait(false);
+        => await _groupAppService.CreateAsync(input).ConfigureAwait(false);
 
     /// <summary>
     /// Id comes from the query string since the route has no id segment.
     /// </summary>
     [HttpPut]
     public async Task<GroupDto> UpdateAsync(Guid id, UpdateGroupDto input)
-        => await _groupoAppService.UpdateAsync(id, input).ConfigureAwait(false);
+        => await _groupAppService.UpdateAsync(id, input).ConfigureAwait(false);
 
     [HttpDelete]
     public async Task DeleteAsync(Guid id)
-        => await _groupoAppService.DeleteAsync(id).ConfigureAwait(false);
+        => await _groupAppService.DeleteAsync(id).ConfigureAwait(false);
 
     /// <summary>
     /// Returns every matching group without paging, unlike GetListAsync above.
     /// </summary>
     [HttpGet("all")]
     public async Task<List<GroupDto>> GetAllListAsync(GroupListDto input)
-        => await _groupoAppService.GetAllListAsync(input).ConfigureAwait(false);
+        => await _groupAppService.GetAllListAsync(input).ConfigureAwait(false);
 
     /// <summary>
     /// Null parentId is passed on, so a group code can be searched at the top level.
     /// </summary>
     [HttpGet("find")]
     public Task<GroupDto?> FindAsync(Guid? parentId, string code)
-        => _groupoAppService.FindAsync(parentId, code);
+        => _groupAppService.FindAsync(parentId, code);
 }

@@ -14,11 +14,11 @@ namespace IxvoLio.Abp.LowCode.Controllers;
 [Route("api/lowCode/packagegroup")]
 public class PackageGroupController : LowCodeController, IPackageGroupAppService
 {
-    private readonly IPackageGroupAppService _packageGroupoAppService;
+    private readonly IPackageGroupAppService _packageGroupAppService;
 
-    public PackageGroupController(IPackageGroupAppService packageGroupoAppService)
+    public PackageGroupController(IPackageGroupAppService packageGroupAppService)
     {
-        _packageGroupoAppService = packageGroupoAppService;
+        _packageGroupAppService = packageGroupAppService;
     }
 
     /// <summary>
@@ -27,7 +27,7 @@ public class PackageGroupController : LowCodeController, IPackageGroupAppService
     [HttpGet("{id}")]
     public async Task<PackageGroupDto> GetAsync(Guid id)
     {
-        return await _packageGroupoAppService.GetAsync(id);
+        return await _packageGroupAppService.GetAsync(id);
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ public class PackageGroupController : LowCodeController, IPackageGroupAppService
     [HttpGet]
     public async Task<PagedResultDto<PackageGroupDto>> GetListAsync(PackageGroupListDto input)
     {
-        return await _packageGroupoAppService.GetListAsync(input);
+        return await _packageGroupAppService.GetListAsync(input);
     }
 
     /// <summary>
@@ -45,7 +45,7 @@ public class PackageGroupController : LowCodeController, IPackageGroupAppService
     [HttpPost]
     public async Task<PackageGroupDto> CreateAsync(CreateOrUpdatePackageGroupDto input)
     {
-        return await _packageGroupoAppService.CreateAsync(input);
+        return await _packageGroupAppService.CreateAsync(input);
     }
 
     /// <summary>
@@ -55,7 +55,7 @@ public class PackageGroupController : LowCodeController, IPackageGroupAppService
     public async Task<PackageGroupDto> UpdateAsync(Guid id, CreateOrUpdatePackageGroupDto input)
     {
         // The id is read from the query string because this PUT route has no "{id}" segment.
-        return await _packageGroupoAppService.UpdateAsync(id, input);
+        return await _packageGroupAppService.UpdateAsync(id, input);
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ public class PackageGroupController : LowCodeController, IPackageGroupAppService
     public async Task DeleteAsync(Guid id)
     {
         // The id is bound from the query string; the DELETE route carries no template.
-        await _packageGroupoAppService.DeleteAsync(id);
+        await _packageGroupAppService.DeleteAsync(id);
     }
 
     /// <summary>检查是否有下级包分组</summary>
@@ -73,20 +73,20 @@ public class PackageGroupController : LowCodeController, IPackageGroupAppService
     public Task<bool> CheckAsync(Guid packageGroupId)
     {
         // Returns the service task directly without awaiting, since nothing runs after the call.
-        return _packageGroupoAppService.CheckAsync(packageGroupId);
+        return _packageGroupAppService.CheckAsync(packageGroupId);
     }
 
     /// <summary>包分支</summary>
     [HttpGet("package/{packageGroupId}")]
     public async Task<PackageGroupDto> PackageGroupAsync(Guid packageGroupId)
     {
-        return await _packageGroupoAppService.PackageGroupAsync(packageGroupId);
+        return await _packageGroupAppService.PackageGroupAsync(packageGroupId);
     }
 
     /// <summary>包分组树视图</summary>
     [HttpGet("list")]
     public async Task<List<PackageGroupDto>> List(int flag = -1)
     {
-        return await _packageGroupoAppService.List(flag);
+        return await _packageGroupAppService.List(flag);
     }
 }
