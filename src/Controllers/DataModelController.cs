@@ -137,7 +137,7 @@ public class DataModelController : LowCodeController, IDataModelAppService
 
     [HttpPost]
     [Route("{tableId}")]
-    public async Task<string> InsertAsync(Guid tableId, System.Collections.Generic.Dictionary<string, string?> data)
+    public async Task<string> InsertAsync(Guid tableId, Dictionary<string, string?> data)
         => await _appService.InsertAsync(tableId, data).ConfigureAwait(false);
     
     /// <summary>
@@ -145,17 +145,17 @@ public class DataModelController : LowCodeController, IDataModelAppService
     /// </summary>
     [HttpPost]
     [Route("{tableId}/insert-many")]
-    public Task<System.Collections.Generic.List<string>> InsertManyAsync(Guid tableId, System.Collections.Generic.List<Dictionary<string, string?>> list)
+    public Task<List<string>> InsertManyAsync(Guid tableId, List<Dictionary<string, string?>> list)
         => _appService.InsertManyAsync(tableId,list);
 
     [HttpPost]
     [Route("{tableId}/insert-all")]
-    public Task<int> InsertAllAsync(Guid tableId, System.Collections.Generic.List<Dictionary<string, string?>> list)
+    public Task<int> InsertAllAsync(Guid tableId, List<Dictionary<string, string?>> list)
         => _appService.InsertAllAsync(tableId, list);
 
     [HttpPut]
     [Route("{tableId}")]
-    public async Task<int> UpdateAsync(Guid tableId, string id, System.Collections.Generic.Dictionary<string, string?> data)
+    public async Task<int> UpdateAsync(Guid tableId, string id, Dictionary<string, string?> data)
         => await _appService.UpdateAsync(tableId,id,data).ConfigureAwait(false);
 
     /// <summary>
@@ -163,7 +163,7 @@ public class DataModelController : LowCodeController, IDataModelAppService
     /// </summary>
     [HttpPut]
     [Route("{tableId}/update-many")]
-    public async Task<System.Collections.Generic.List<object?>> UpdateManyAsync(Guid tableId, System.Collections.Generic.ICollection<Dictionary<string, object?>> list)
+    public async Task<List<object?>> UpdateManyAsync(Guid tableId, ICollection<Dictionary<string, object?>> list)
         => await _appService.UpdateManyAsync(tableId, list).ConfigureAwait(false);
 
     /// <summary>

@@ -8,7 +8,7 @@ namespace IxvoLio.Abp.LowCode.Controllers;
 /// <summary>
 /// Pass-through to the design application service for form designs.
 /// </summary>
-[Route($"api/lowCode/design")]
+[Route("api/lowCode/design")]
 public class DesignController: LowCodeController ,IDesignAppService
 {
     private readonly IDesignAppService _appService;

@@ -8,7 +8,7 @@ namespace IxvoLio.Abp.LowCode.Controllers;
 /// <summary>
 /// Pass-through to the field application service for table fields.
 /// </summary>
-[Route($"api/lowCode/field")]
+[Route("api/lowCode/field")]
 public class FieldController: LowCodeController,IFieldAppService
 {
     private readonly IFieldAppService _appService;

@@ -8,7 +8,7 @@ namespace IxvoLio.Abp.LowCode.Controllers;
 /// <summary>
 /// Pass-through to the group application service.
 /// </summary>
-[Route($"api/lowCode/group")]
+[Route("api/lowCode/group")]
 public class GroupController: LowCodeController, IGroupAppService
 {
     private readonly IGroupAppService _groupAppService;

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using IxvoLio.Abp.LowCode.Dtos.TableGroupDtos;
 using System.Collections.Generic;
 using System;
+using Volo.Abp.Application.Dtos;
 
 namespace IxvoLio.Abp.LowCode.Controllers;
 
@@ -41,7 +42,7 @@ public class TableGroupController : LowCodeController, ITableGroupAppService
     /// POST rather than GET, so the paging and filter DTO can be sent in the request body.
     /// </summary>
     [HttpPost("list")]
-    public Task<Volo.Abp.Application.Dtos.PagedResultDto<TableGroupDto>> GetListAsync(TableGroupListDto input)
+    public Task<PagedResultDto<TableGroupDto>> GetListAsync(TableGroupListDto input)
     {
         return _tableGroupAppService.GetListAsync(input);
     }
